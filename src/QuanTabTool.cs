@@ -297,7 +297,10 @@ namespace FenroNor
 
             // Nothing reaches the model if either file fails, because the cell is added only after
             // both have loaded.
-            CellHeaderElement newTab = new CellHeaderElement(m_dgnModel, "", TopLeftPoint, DMatrix3d.Identity, createdElements);
+            // The cell's origin is the pick in UORs, like the elements in it.
+            DPoint3d cellOrigin = TopLeftPoint;
+            cellOrigin.ScaleInPlace(1.0 / QuanTabAddIn.UORConversion);
+            CellHeaderElement newTab = new CellHeaderElement(m_dgnModel, "", cellOrigin, DMatrix3d.Identity, createdElements);
             if (newTab != null)
                 newTab.AddToModel();
         }
