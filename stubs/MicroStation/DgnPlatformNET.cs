@@ -16,8 +16,6 @@ namespace Bentley.DgnPlatformNET
     /// </summary>
     public class DgnFile
     {
-        private readonly List<DgnTextStyle> m_textStyles = new List<DgnTextStyle>();
-
         internal DgnFile()
         {
             Model = new DgnModel(this);
@@ -28,11 +26,11 @@ namespace Bentley.DgnPlatformNET
         /// </summary>
         public List<string> LevelNames { get; } = new List<string> { "Default" };
         /// <summary>
-        /// The file's text styles; a new file has none.
+        /// The file's text styles: a new file has none, and the stand-in adds none.
         /// </summary>
         public IEnumerable<DgnTextStyle> GetTextStyles()
         {
-            return m_textStyles;
+            return new DgnTextStyle[0];
         }
     }
 
