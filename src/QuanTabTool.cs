@@ -17,8 +17,7 @@ namespace FenroNor
     public class QuanTabTool
     {
         /// <summary>
-        /// Captured once when the class is first used, so later calls keep writing to that model
-        /// even if the active model changes.
+        /// The model the tab is built in; PlaceTab sets it to the active model on each call.
         /// </summary>
         private static DgnModel m_dgnModel = Session.Instance.GetActiveDgnModel();
         /// <summary>
@@ -59,7 +58,7 @@ namespace FenroNor
                     int inColor = 0;
                     double dRotate = 0.0;
                     // Counts X records only: the first X (count 0) is the title, the second (count
-                    // 1) precedes the tab number.
+                    // 1) precedes the tab number, whose T record sees count 2.
                     int iRecordCount = 0;
                     while (!srIn.EndOfStream)
                     {
@@ -138,7 +137,7 @@ namespace FenroNor
                                     textStart.ScaleInPlace(uorConversion);
                                 }
                                 // Only X is replaced; Y stays as read from the record.
-                                if (iRecordCount == 1) //this is the Tab Number, so center it on the vertical line
+                                if (iRecordCount == 2) //this is the Tab Number, so center it on the vertical line
                                     textStart.X = m_centerX;
                                 TextBlock textBlock = new TextBlock(style, m_dgnModel);
                                 textBlock.SetUserOrigin(textStart);
@@ -265,6 +264,7 @@ namespace FenroNor
             // Turned off before any element is built so that the text sizes from the file are used
             // unscaled.
             Settings.UseAnnotationScale = false;
+            m_dgnModel = Session.Instance.GetActiveDgnModel();
 
             List<Element> createdElements = new List<Element>();
 

@@ -14,15 +14,11 @@ namespace FenroNor.Tests
     /// </summary>
     public class PlaceTabTests
     {
-        static PlaceTabTests()
+        private static IList<Element> Place(string gridLines, string textData)
         {
             List<string> levels = Session.Instance.GetActiveDgnFile().LevelNames;
             if (!levels.Contains("Grid"))
                 levels.Add("Grid");
-        }
-
-        private static IList<Element> Place(string gridLines, string textData)
-        {
             using (new TabFolder(gridLines, textData))
             {
                 QuanTabTool.PlaceTab(new DPoint3d(2, 3));
@@ -91,17 +87,19 @@ namespace FenroNor.Tests
         }
 
         [Fact]
-        public void TextAfterTheFirstXRecordIsCentredOnTheGridFilesFirstLine()
+        public void TabNumberAfterTheSecondXRecordIsCentredOnTheGridFilesFirstLine()
         {
-            IList<Element> children = Place("L|4|0|6|-2\nL|0|0|10|0\n", "X|1|1|1|7|0\nT|0|-1|Title\nX|1|1|1|7|0\nT|0|-1|Other\n");
-            TabFolder.AssertAt(70000, 20000, ((TextHandlerBase)children[2]).Origin);
-            TabFolder.AssertAt(20000, 20000, ((TextHandlerBase)children[3]).Origin);
+            IList<Element> children = Place("L|4|0|6|-2\nL|0|0|10|0\n",
+                "X|1|1|1|7|0\nT|0|-1|Title\nX|1|1|1|7|0\nT|0|-2|1\nX|1|1|1|7|0\nT|0|-3|Other\n");
+            TabFolder.AssertAt(20000, 20000, ((TextHandlerBase)children[2]).Origin);
+            TabFolder.AssertAt(70000, 10000, ((TextHandlerBase)children[3]).Origin);
+            TabFolder.AssertAt(20000, 0, ((TextHandlerBase)children[4]).Origin);
         }
 
         [Fact]
         public void RotationTurnsTheTextAboutItsOrigin()
         {
-            IList<Element> children = Place("", "X|1|1|1|7|0\nT|0|0|Title\nX|1|1|1|1|90\nT|1|-1|Turned\n");
+            IList<Element> children = Place("", "X|1|1|1|7|0\nT|0|0|Title\nX|1|1|1|7|0\nX|1|1|1|1|90\nT|1|-1|Turned\n");
             TextHandlerBase turned = (TextHandlerBase)children[1];
             Assert.Equal(0, ((TextHandlerBase)children[0]).Rotation, 6);
             Assert.Equal(90, turned.Rotation, 6);

@@ -33,6 +33,15 @@ namespace FenroNor.Tests
             TextHandlerBase text = Assert.IsType<TextHandlerBase>(cell.Children[1]);
             Assert.Equal("Tab 7", text.Text);
             TabFolder.AssertAt(30000, 20000, text.Origin);
+
+            // After a switch to another file the next tab goes to its model, the active one.
+            using (new TabFolder(GridLines, TextData))
+            {
+                Session.Instance.Keyin("newfile");
+                Session.Instance.Keyin("QuanTab");
+                Session.Instance.Keyin("xy=2,3");
+            }
+            Assert.IsType<CellHeaderElement>(Assert.Single(Session.Instance.GetActiveDgnModel().Elements));
         }
 
         [Fact]

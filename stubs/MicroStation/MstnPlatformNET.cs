@@ -60,13 +60,13 @@ namespace Bentley.MstnPlatformNET
     }
 
     /// <summary>
-    /// The session: one active design file holding one model, the active tool, and the key-ins of
+    /// The session: the active design file holding one model, the active tool, and the key-ins of
     /// the loaded add-ins.
     /// </summary>
     public class Session
     {
         private static Session m_instance;
-        private readonly DgnFile m_activeFile = new DgnFile();
+        private DgnFile m_activeFile = new DgnFile();
         private readonly Dictionary<string, MethodInfo> m_keyins = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
 
         public static Session Instance
@@ -91,7 +91,8 @@ namespace Bentley.MstnPlatformNET
 
         /// <summary>
         /// Does what the host does for one typed key-in: "mdl load NAME", "xy=X,Y[,Z]" in master
-        /// units, "reset", or a key-in of a loaded add-in.
+        /// units, "reset", "newfile" (a new empty design file becomes the active one), or a key-in of
+        /// a loaded add-in.
         /// </summary>
         public void Keyin(string keyin)
         {
@@ -113,6 +114,10 @@ namespace Bentley.MstnPlatformNET
             {
                 if (ActiveTool != null)
                     ActiveTool.ResetButton(new DgnButtonEvent(new DPoint3d()));
+            }
+            else if (line.Equals("newfile", StringComparison.OrdinalIgnoreCase))
+            {
+                m_activeFile = new DgnFile();
             }
             else
             {
