@@ -82,7 +82,7 @@ namespace FenroNor
                                 try
                                 {
                                     //have to set these each time to avoid errors
-                                    setter.SetLevel((LevelId)Settings.GetLevelIdFromName(recordColumn[1]));
+                                    setter.SetLevel(Settings.GetLevelIdFromName(recordColumn[1]));
                                     if (int.TryParse(recordColumn[2], out inColor))
                                         setter.SetColor((uint)inColor);
                                     iValue = LineStyleManager.GetNumberFromName(recordColumn[3], Session.Instance.GetActiveDgnFile());
@@ -159,8 +159,7 @@ namespace FenroNor
                                 if (dRotate != 0)
                                 {
                                     DTransform3d transform = DTransform3d.FromMatrixAndFixedPoint(DMatrix3d.Rotation(2, Angle.FromDegrees(dRotate)), textStart);
-                                    var transagro = new TransformInfo(transform);
-                                    textHandler.ApplyTransform(transagro);
+                                    textHandler.ApplyTransform(new TransformInfo(transform));
                                 }
                                 setter.Apply(textHandler);
                                 result.Add(textHandler);
