@@ -44,7 +44,7 @@ namespace FenroNor
             List<Element> result = new List<Element>();
             // Points from the file are offset by the already-scaled pick point and then divided by
             // the same factor, so file values are in master units and the result is in UORs.
-            double uorConversion = 1.0 / QuanTabAddIn.UORConversion;
+            double uorPerMaster = 1.0 / QuanTabAddIn.UORConversion;
             try
             {
                 using (StreamReader srIn = new StreamReader(fileName))
@@ -106,9 +106,9 @@ namespace FenroNor
                                     // units, the offset is (20000,30000); file point (1,0) becomes
                                     // (20001,30000) and then (2.0001,3).
                                     DPoint3d startPoint = DPoint3d.Add(new DPoint3d(xStart, yStart), originOffset);
-                                    startPoint.ScaleInPlace(uorConversion);
+                                    startPoint.ScaleInPlace(uorPerMaster);
                                     DPoint3d endPoint = DPoint3d.Add(new DPoint3d(xEnd, yEnd), originOffset);
-                                    endPoint.ScaleInPlace(uorConversion);
+                                    endPoint.ScaleInPlace(uorPerMaster);
                                     LineElement newLine = new LineElement(m_dgnModel, null, new DSegment3d(startPoint, endPoint));
                                     if (newLine != null)
                                     {
@@ -134,7 +134,7 @@ namespace FenroNor
                                 if (double.TryParse(recordColumn[1], out xText) && double.TryParse(recordColumn[2], out yText))
                                 {
                                     textStart = DPoint3d.Add(new DPoint3d(xText, yText), originOffset);
-                                    textStart.ScaleInPlace(uorConversion);
+                                    textStart.ScaleInPlace(uorPerMaster);
                                 }
                                 // Only X is replaced; Y stays as read from the record.
                                 if (iRecordCount == 2) //this is the Tab Number, so center it on the vertical line
@@ -190,12 +190,12 @@ namespace FenroNor
                                 {
                                     // Width and height are converted from master units to UORs in
                                     // the same way as coordinates.
-                                    size = size * uorConversion;
+                                    size = size * uorPerMaster;
                                     style.SetProperty(TextStyleProperty.Width, size);
                                 }
                                 if (double.TryParse(recordColumn[3], out size))
                                 {
-                                    size = size * uorConversion;
+                                    size = size * uorPerMaster;
                                     style.SetProperty(TextStyleProperty.Height, size);
                                 }
                                 TextElementJustification justification = DecodeJustification(recordColumn[4]);
