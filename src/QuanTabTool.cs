@@ -59,7 +59,7 @@ namespace FenroNor
                     double dRotate = 0.0;
                     // Counts X records only: the first X (count 0) is the title, the second (count
                     // 1) precedes the tab number, whose T record sees count 2.
-                    int iRecordCount = 0;
+                    int iXRecordCount = 0;
                     while (!srIn.EndOfStream)
                     {
                         string inLine = srIn.ReadLine();
@@ -137,7 +137,7 @@ namespace FenroNor
                                     textStart.ScaleInPlace(uorPerMaster);
                                 }
                                 // Only X is replaced; Y stays as read from the record.
-                                if (iRecordCount == 2) //this is the Tab Number, so center it on the vertical line
+                                if (iXRecordCount == 2) //this is the Tab Number, so center it on the vertical line
                                     textStart.X = m_centerX;
                                 TextBlock textBlock = new TextBlock(style, m_dgnModel);
                                 textBlock.SetUserOrigin(textStart);
@@ -201,7 +201,7 @@ namespace FenroNor
                                 TextElementJustification justification = DecodeJustification(recordColumn[4]);
                                 // The title's justification is forced to CenterMiddle whatever the
                                 // record says.
-                                if (iRecordCount == 0) //the Title
+                                if (iXRecordCount == 0) //the Title
                                     justification = TextElementJustification.CenterMiddle;
                                 style.SetProperty(TextStyleProperty.Justification, (uint)justification);
                                 if (double.TryParse(recordColumn[5], out size))
@@ -209,7 +209,7 @@ namespace FenroNor
 
                                 // Counted only when the record had enough columns; shorter X
                                 // records do not move the title and tab number positions.
-                                iRecordCount++;
+                                iXRecordCount++;
                                 break;
                             default:
                                 continue;
