@@ -92,9 +92,8 @@ namespace FenroNor
         #endregion
         private static void SetAppPath()
         {
-            string thePath = "";
-            AssemblyName myAssembly = Assembly.GetExecutingAssembly().GetName();
-            thePath = myAssembly.CodeBase.Substring(8);
+            AssemblyName assemblyName = Assembly.GetExecutingAssembly().GetName();
+            string thePath = assemblyName.CodeBase.Substring(8);
             AppPath = System.IO.Path.GetDirectoryName(thePath);
         }
     }

@@ -214,7 +214,7 @@ namespace FenroNor
                             default:
                                 continue;
                         }
-                    };
+                    }
                 }
             }
             catch (Exception ex)
