@@ -19,7 +19,7 @@ namespace FenroNor
         /// <summary>
         /// The model the tab is built in; PlaceTab sets it to the active model on each call.
         /// </summary>
-        private static DgnModel m_dgnModel = Session.Instance.GetActiveDgnModel();
+        private static DgnModel m_dgnModel;
         /// <summary>
         /// Midpoint X of the first line read; it persists across files, so the text file's
         /// tab-number record depends on the grid file having been loaded first in the same process.
